@@ -1,0 +1,4 @@
+namespace CMXMLXC8BF
+{
+    public delegate void __XMLCheck_SelectStandardEventHandler();
+}
