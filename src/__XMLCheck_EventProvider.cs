@@ -465,6 +465,42 @@ namespace CMXMLXC8BF
             m_ConnectionPointContainer = (System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)obj;
         }
 
+        /// <summary>
+        /// Unadvises every sink still attached and releases the connection point, as the remove_
+        /// methods do after the last sink, so that a later add_ connects afresh. Dispose calls it
+        /// through object.Finalize.
+        /// </summary>
+        ~__XMLCheck_EventProvider()
+        {
+            // At exit Mono finalizes every object; the connection point's wrapper may be gone, and a
+            // call through it would abort the process.
+            if (System.Environment.HasShutdownStarted)
+                return;
+            try
+            {
+                lock (this)
+                {
+                    if (m_ConnectionPoint != null)
+                    {
+                        var tempCount = m_aEventSinkHelpers.Count;
+                        for (var i = 0; i < tempCount; i++)
+                        {
+                            var tempEventSinkHelper = (__XMLCheck_SinkHelper)m_aEventSinkHelpers[i];
+                            m_ConnectionPoint.Unadvise(tempEventSinkHelper.m_dwCookie);
+                        }
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(m_ConnectionPoint);
+                        m_ConnectionPoint = null;
+                        m_aEventSinkHelpers = null;
+                    }
+                }
+            }
+            // A finalizer must not throw: the garbage collector also runs it for a provider that was
+            // never disposed.
+            catch (System.Exception)
+            {
+            }
+        }
+
         public void Dispose()
         {
             typeof(object).GetMethod("Finalize", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(this, null);
