@@ -2,7 +2,7 @@ namespace CMXMLXC8BF
 {
     /// <summary>
     /// The outgoing interface of the XMLCheck object: its connection point carries it, and every
-    /// sink implements it. The GUID is the IID that the provider's Init() builds from its bytes.
+    /// sink implements it. The provider's Init() asks the connection point container for this IID.
     /// </summary>
     [System.Runtime.InteropServices.ComImport]
     [System.Runtime.InteropServices.Guid("8A6D60D2-664B-4C4A-B7E3-6CAEDF4F9251")]

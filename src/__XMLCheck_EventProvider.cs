@@ -27,11 +27,7 @@ namespace CMXMLXC8BF
             System.Runtime.InteropServices.ComTypes.IConnectionPoint tempConnectionPoint = default(System.Runtime.InteropServices.ComTypes.IConnectionPoint);
             // The interface ID of the outgoing event interface that FindConnectionPoint is asked
             // for.
-            System.Guid tempGuid = new System.Guid(new byte[]
-                                                       {
-                                                           0xd2, 0x60, 0x6d, 0x8a, 0x4b, 0x66, 0x4a, 0x4c, 0xb7, 0xe3,
-                                                           0x6c, 0xae, 0xdf, 0x4f, 0x92, 0x51
-                                                       });
+            System.Guid tempGuid = typeof(__XMLCheck).GUID;
             // FindConnectionPoint reports a failure HRESULT as an exception, so a source that
             // doesn't expose this interface makes the add_ call throw before anything is advised.
             m_ConnectionPointContainer.FindConnectionPoint(ref tempGuid, out tempConnectionPoint);
