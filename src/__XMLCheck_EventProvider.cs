@@ -1,7 +1,5 @@
 namespace CMXMLXC8BF
 {
-    
-
     /// <summary>
     /// Wraps one COM source object and turns its connection point into .NET add/remove event
     /// accessors. Each added handler gets its own sink and its own Advise cookie. Nothing is
@@ -24,14 +22,14 @@ namespace CMXMLXC8BF
         /// </summary>
         private void Init()
         {
-            System.Runtime.InteropServices.ComTypes.IConnectionPoint tempConnectionPoint = default(System.Runtime.InteropServices.ComTypes.IConnectionPoint);
+            System.Runtime.InteropServices.ComTypes.IConnectionPoint tempConnectionPoint;
             // The interface ID of the outgoing event interface that FindConnectionPoint is asked
             // for.
             System.Guid tempGuid = typeof(__XMLCheck).GUID;
             // FindConnectionPoint reports a failure HRESULT as an exception, so a source that
             // doesn't expose this interface makes the add_ call throw before anything is advised.
             m_ConnectionPointContainer.FindConnectionPoint(ref tempGuid, out tempConnectionPoint);
-            m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)tempConnectionPoint;
+            m_ConnectionPoint = tempConnectionPoint;
             m_aEventSinkHelpers = new System.Collections.ArrayList();
         }
 
